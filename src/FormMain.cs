@@ -704,7 +704,7 @@ namespace VirtualDubBatcher
 		{
 			String s = outFileTemplate.Replace( "%f", Path.GetFileNameWithoutExtension( inputFile ) );
 			s = s.Replace( "%s", Path.GetFileNameWithoutExtension( lastVcf ) );
-			s = s.Replace( "%d", subDir ).TrimStart( '\\' );
+			s = s.Replace( "%d", subDir ).Replace( '\\', Path.DirectorySeparatorChar ).TrimStart( Path.DirectorySeparatorChar );
 			s = Path.Combine( lastOuputDir, s);
 			return s;
 		}
