@@ -14,6 +14,12 @@ namespace VirtualDubBatcher.Tests
 	{
 		public static readonly String Data = Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "Data" );
 
+		static Ui()
+		{
+			// Mono's file dialog first opens the desktop folder, and says so in a message box where there is none
+			Directory.CreateDirectory( Environment.GetFolderPath( Environment.SpecialFolder.DesktopDirectory ) );
+		}
+
 		// A FormMain as the program starts it, without settings of an earlier run
 		public static FormMain NewForm()
 		{
