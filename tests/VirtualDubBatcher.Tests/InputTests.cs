@@ -11,7 +11,7 @@ namespace VirtualDubBatcher.Tests
 		[Fact]
 		public void StartOpensMainWindowWithCommandLineFilesAndFolders()
 		{
-			File.Delete( Path.ChangeExtension( Application.ExecutablePath, ".cfg" ) );
+			File.Delete( Ui.SettingsFile );
 			String[] seen = null;
 			Ui.Answering( f =>
 			{

@@ -17,7 +17,7 @@ namespace VirtualDubBatcher.Tests
 			Ui.Set( form, "outFileTemplate", "%f_%s.avi" );
 			( (ToolStripMenuItem)Ui.Get( form, "miRecursive" ) ).Checked = false;
 			form.Close();
-			Assert.True( File.Exists( Path.ChangeExtension( Application.ExecutablePath, ".cfg" ) ) );
+			Assert.True( File.Exists( Ui.SettingsFile ) );
 
 			form = new FormMain();
 			Assert.Equal( "/opt/vd/VirtualDub.exe", Ui.Get( form, "virtualDubExePath" ) );

@@ -14,6 +14,9 @@ namespace VirtualDubBatcher.Tests
 	{
 		public static readonly String Data = Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "Data" );
 
+		// Where FormMain keeps its settings: beside the running program, here the test program
+		public static readonly String SettingsFile = Path.ChangeExtension( Application.ExecutablePath, ".cfg" );
+
 		static Ui()
 		{
 			// Mono's file dialog first opens the desktop folder, and says so in a message box where there is none
@@ -23,7 +26,7 @@ namespace VirtualDubBatcher.Tests
 		// A FormMain as the program starts it, without settings of an earlier run
 		public static FormMain NewForm()
 		{
-			File.Delete( Path.ChangeExtension( Application.ExecutablePath, ".cfg" ) );
+			File.Delete( SettingsFile );
 			FormMain form = new FormMain();
 			form.Show();
 			return form;
@@ -108,15 +111,7 @@ namespace VirtualDubBatcher.Tests
 
 		public static object Get( object o, String field )
 		{
-			for (Type t = o.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField( field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public );
-				if (f != null)
-				{
-					return f.GetValue( o );
-				}
-			}
-			throw new ArgumentException( "No field " + field );
+			return o.GetType().GetField( field, BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( o );
 		}
 
 		public static void Set( object o, String field, object value )
