@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
@@ -617,9 +618,26 @@ namespace VirtualDubBatcher
 
 		private void AddInputDir( String dirname )
 		{
-			SearchOption s = ( miRecursive.Checked ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly );
-			String[] files = Directory.GetFiles( dirname, "*.*", s );
-			AddInputFiles( files, true, dirname );
+			List<String> files = new List<String>();
+			Queue<String> dirs = new Queue<String>();
+			dirs.Enqueue( dirname );
+			while (dirs.Count > 0)
+			{
+				String dir = dirs.Dequeue();
+				try
+				{
+					files.AddRange( Directory.GetFiles( dir, "*.*" ) );
+					if (miRecursive.Checked)
+					{
+						foreach (String sub in Directory.GetDirectories( dir ))
+						{
+							dirs.Enqueue( sub );
+						}
+					}
+				}
+				catch (UnauthorizedAccessException) { }		// Skip folders that can't be read
+			}
+			AddInputFiles( files.ToArray(), true, dirname );
 		}
 
 		private void AddInputFiles( String[] filenames, bool filerByExtension, String rootDir )

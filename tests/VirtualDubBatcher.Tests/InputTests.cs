@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Xunit;
 
@@ -72,6 +73,36 @@ namespace VirtualDubBatcher.Tests
 			form = Ui.NewForm();
 			( (ToolStripMenuItem)Ui.Get( form, "miRecursive" ) ).Checked = false;
 			form.AddInputFileOrDir( Ui.Data );
+			Assert.Equal( new[] { "clip.avi" }, Ui.Rows( form ).Select( r => Path.GetFileName( r.InputFile ) ) );
+			form.Dispose();
+		}
+
+		[DllImport( "libc" )]
+		static extern int chmod( String path, int mode );
+
+		[DllImport( "libc" )]
+		static extern int setfsuid( int fsuid );
+
+		[Fact]
+		public void AddDirectorySkipsSubfolderThatCannotBeRead()
+		{
+			String dir = Path.Combine( Path.GetTempPath(), "vdb-tests-" + Guid.NewGuid().ToString( "N" ) );
+			String locked = Path.Combine( dir, "locked" );
+			Directory.CreateDirectory( locked );
+			File.Copy( Path.Combine( Ui.Data, "clip.avi" ), Path.Combine( dir, "clip.avi" ) );
+			chmod( locked, 0 );
+			FormMain form = Ui.NewForm();
+			int fsuid = setfsuid( 65534 );		// Run as root, this thread reads files as user nobody
+			try
+			{
+				form.AddInputFileOrDir( dir );
+			}
+			finally
+			{
+				setfsuid( fsuid );
+				chmod( locked, Convert.ToInt32( "755", 8 ) );
+				Directory.Delete( dir, true );
+			}
 			Assert.Equal( new[] { "clip.avi" }, Ui.Rows( form ).Select( r => Path.GetFileName( r.InputFile ) ) );
 			form.Dispose();
 		}
