@@ -930,10 +930,11 @@ namespace VirtualDubBatcher
 					}
 					srHeader = new StreamReader( filenameHeader );
 				}
-				String header = String.Format(
-					srHeader.ReadToEnd(),
-					items.Length );
+				String header = srHeader.ReadToEnd();
 				srHeader.Close();
+				header = String.Format(
+					header,
+					items.Length );
 
 				String item;
 				StreamReader srItem;
@@ -957,10 +958,11 @@ namespace VirtualDubBatcher
 					}
 					srFooter = new StreamReader( filenameFooter );
 				}
-				String footer = String.Format(
-					srFooter.ReadToEnd(),
-					items.Length );
+				String footer = srFooter.ReadToEnd();
 				srFooter.Close();
+				footer = String.Format(
+					footer,
+					items.Length );
 
 				String filenameJobfile = Path.GetFileNameWithoutExtension( virtualDubExePath );
 				filenameJobfile = Path.Combine( Path.GetDirectoryName( virtualDubExePath ), filenameJobfile + @".jobs" );
@@ -1127,6 +1129,7 @@ namespace VirtualDubBatcher
 				outFileTemplate = f.cbTemplate.Text;
 				UpdateOutputfiles();
 			}
+			f.Dispose();
 		}
 
 		#endregion
