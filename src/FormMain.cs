@@ -17,7 +17,7 @@ namespace VirtualDubBatcher
 		private FolderBrowserDialog inputFolderBrowserDialog;
 		private FolderBrowserDialog outputFolderBrowserDialog;
 
-		private string lastOuputDir = "";
+		private string lastOutputDir = "";
 		private string lastVcf = "";
 		private string virtualDubExePath;
 		private string settingsFile;
@@ -640,14 +640,14 @@ namespace VirtualDubBatcher
 			AddInputFiles( files.ToArray(), true, dirname );
 		}
 
-		private void AddInputFiles( String[] filenames, bool filerByExtension, String rootDir )
+		private void AddInputFiles( String[] filenames, bool filterByExtension, String rootDir )
 		{
 			toolStripProgressBar1.Value = 0;
 			toolStripProgressBar1.Maximum = filenames.Length;
 			foreach (String fn in filenames)
 			{
 				String subdir = Path.GetDirectoryName( fn ).Substring( rootDir.Length ).TrimStart( '\\' );
-				if (filerByExtension)
+				if (filterByExtension)
 				{
 					switch (Path.GetExtension( fn ).ToLower())
 					{
@@ -710,7 +710,7 @@ namespace VirtualDubBatcher
 			{
 				row.VcfTemplate = lastVcf;
 			}
-			if ( !String.IsNullOrEmpty( lastOuputDir ) )
+			if ( !String.IsNullOrEmpty( lastOutputDir ) )
 			{
 				row.OutputFile = GetOutputFilePath( filename, row.SubDir );
 			}
@@ -723,7 +723,7 @@ namespace VirtualDubBatcher
 			String s = outFileTemplate.Replace( "%f", Path.GetFileNameWithoutExtension( inputFile ) );
 			s = s.Replace( "%s", Path.GetFileNameWithoutExtension( lastVcf ) );
 			s = s.Replace( "%d", subDir ).Replace( '\\', Path.DirectorySeparatorChar ).TrimStart( Path.DirectorySeparatorChar );
-			s = Path.Combine( lastOuputDir, s);
+			s = Path.Combine( lastOutputDir, s);
 			return s;
 		}
 
@@ -807,14 +807,14 @@ namespace VirtualDubBatcher
 				outputFolderBrowserDialog = new FolderBrowserDialog();
 				outputFolderBrowserDialog.Description = miChooseOutputDir.Text;
 				outputFolderBrowserDialog.ShowNewFolderButton = true;
-				if ( !String.IsNullOrEmpty( lastOuputDir ) )
+				if ( !String.IsNullOrEmpty( lastOutputDir ) )
 				{
-					outputFolderBrowserDialog.SelectedPath = lastOuputDir;
+					outputFolderBrowserDialog.SelectedPath = lastOutputDir;
 				}
 			}
 			if (outputFolderBrowserDialog.ShowDialog() == DialogResult.OK)
 			{
-				lastOuputDir = outputFolderBrowserDialog.SelectedPath;
+				lastOutputDir = outputFolderBrowserDialog.SelectedPath;
 				UpdateOutputfiles();
 			}
 		}
@@ -1065,7 +1065,7 @@ namespace VirtualDubBatcher
 			VdbSettings settings = new VdbSettings();
 			settings.VirtualDubExePath = virtualDubExePath;
 			settings.VcfTemplate = lastVcf;
-			settings.OutputDir = lastOuputDir;
+			settings.OutputDir = lastOutputDir;
 			settings.Recursive = miRecursive.Checked;
 			settings.SkipIncluded = miSkip.Checked;
 			settings.OutFilenameTemplate = outFileTemplate;
@@ -1088,7 +1088,7 @@ namespace VirtualDubBatcher
 				fs.Close();
 				virtualDubExePath = s.VirtualDubExePath;
 				lastVcf = s.VcfTemplate;
-				lastOuputDir = s.OutputDir;
+				lastOutputDir = s.OutputDir;
 				miRecursive.Checked = s.Recursive;
 				miSkip.Checked = s.SkipIncluded;
 				outFileTemplate = s.OutFilenameTemplate;

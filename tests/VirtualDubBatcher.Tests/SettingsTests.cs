@@ -13,7 +13,7 @@ namespace VirtualDubBatcher.Tests
 			FormMain form = Ui.NewForm();
 			Ui.Set( form, "virtualDubExePath", "/opt/vd/VirtualDub.exe" );
 			Ui.Set( form, "lastVcf", "/vcf/fast.vcf" );
-			Ui.Set( form, "lastOuputDir", "/out" );
+			Ui.Set( form, "lastOutputDir", "/out" );
 			Ui.Set( form, "outFileTemplate", "%f_%s.avi" );
 			( (ToolStripMenuItem)Ui.Get( form, "miRecursive" ) ).Checked = false;
 			form.Close();
@@ -22,7 +22,7 @@ namespace VirtualDubBatcher.Tests
 			form = new FormMain();
 			Assert.Equal( "/opt/vd/VirtualDub.exe", Ui.Get( form, "virtualDubExePath" ) );
 			Assert.Equal( "/vcf/fast.vcf", Ui.Get( form, "lastVcf" ) );
-			Assert.Equal( "/out", Ui.Get( form, "lastOuputDir" ) );
+			Assert.Equal( "/out", Ui.Get( form, "lastOutputDir" ) );
 			Assert.Equal( "%f_%s.avi", Ui.Get( form, "outFileTemplate" ) );
 			Assert.False( ( (ToolStripMenuItem)Ui.Get( form, "miRecursive" ) ).Checked );
 			Assert.True( ( (ToolStripMenuItem)Ui.Get( form, "miSkip" ) ).Checked );
