@@ -753,8 +753,7 @@ namespace VirtualDubBatcher
 			}
 			if (openInputFileDialog.ShowDialog() == DialogResult.OK)
 			{
-				String[] filters = openInputFileDialog.FileNames;
-				AddInputFiles( filters, false, String.Empty );
+				AddInputFiles( openInputFileDialog.FileNames, false, String.Empty );
 			}
 		}
 
@@ -868,13 +867,13 @@ namespace VirtualDubBatcher
 
 		private void miChooseVdubExe_Click(object sender, EventArgs e)
 		{
-			OpenFileDialog openInputFileDialog = new OpenFileDialog();
-			openInputFileDialog.Filter = "VirtualDub*.exe|VirtualDub*.exe|*.exe|*.exe";
-			openInputFileDialog.InitialDirectory = Environment.GetFolderPath( Environment.SpecialFolder.ProgramFiles );
-			openInputFileDialog.Title = miChooseVdubExe.Text;
-			if (openInputFileDialog.ShowDialog() == DialogResult.OK)
+			OpenFileDialog openVdubExeDialog = new OpenFileDialog();
+			openVdubExeDialog.Filter = "VirtualDub*.exe|VirtualDub*.exe|*.exe|*.exe";
+			openVdubExeDialog.InitialDirectory = Environment.GetFolderPath( Environment.SpecialFolder.ProgramFiles );
+			openVdubExeDialog.Title = miChooseVdubExe.Text;
+			if (openVdubExeDialog.ShowDialog() == DialogResult.OK)
 			{
-				virtualDubExePath = openInputFileDialog.FileName;
+				virtualDubExePath = openVdubExeDialog.FileName;
 			}
 		}
 
@@ -918,12 +917,11 @@ namespace VirtualDubBatcher
 					}
 					toolStripProgressBar1.PerformStep();
 				}
-				String filenameTemplate = @"VdbTemplates";
-				filenameTemplate = Path.Combine( Path.GetDirectoryName( Application.ExecutablePath ), filenameTemplate );
+				String templateDir = Path.Combine( Path.GetDirectoryName( Application.ExecutablePath ), "VdbTemplates" );
 
 				StreamReader srHeader;
 				{
-					String filenameHeader = Path.Combine( filenameTemplate, "header.txt" );
+					String filenameHeader = Path.Combine( templateDir, "header.txt" );
 					if ( !File.Exists( filenameHeader ) )
 					{
 						throw new ApplicationException( String.Format( "Header template '{0}' not found.", filenameHeader ) );
@@ -939,7 +937,7 @@ namespace VirtualDubBatcher
 				String item;
 				StreamReader srItem;
 				{
-					String filenameItem = Path.Combine( filenameTemplate, "item.txt" );
+					String filenameItem = Path.Combine( templateDir, "item.txt" );
 					if ( !File.Exists( filenameItem ) )
 					{
 						throw new ApplicationException( String.Format( "Item template '{0}' not found.", filenameItem ) );
@@ -951,7 +949,7 @@ namespace VirtualDubBatcher
 
 				StreamReader srFooter;
 				{
-					String filenameFooter = Path.Combine( filenameTemplate, "footer.txt" );
+					String filenameFooter = Path.Combine( templateDir, "footer.txt" );
 					if ( !File.Exists( filenameFooter ) )
 					{
 						throw new ApplicationException( String.Format( "Footer template '{0}' not found.", filenameFooter ) );
@@ -977,13 +975,13 @@ namespace VirtualDubBatcher
 					String inputfile_utf8;
 					String outputfile_utf8;
 					String vcfFile = "";
-					String vcff = "";
+					String vcfText = "";
 					foreach (DataSetBatcher.JobRow row in items)
 					{
 						if (vcfFile != row.VcfTemplate)
 						{
 							StreamReader srvcf = new StreamReader( row.VcfTemplate );
-							vcff = srvcf.ReadToEnd();
+							vcfText = srvcf.ReadToEnd();
 							srvcf.Close();
 							vcfFile = row.VcfTemplate;
 						}
@@ -993,7 +991,7 @@ namespace VirtualDubBatcher
 						outputfile_utf8 = EncodeQuotedUtf8( row.OutputFile.Replace( @"\", @"\\" ) );
 						sw.Write( String.Format(
 							item,
-							c, row.InputFile, row.OutputFile, inputfile_utf8, vcff, outputfile_utf8 ) );
+							c, row.InputFile, row.OutputFile, inputfile_utf8, vcfText, outputfile_utf8 ) );
 
 
 						String subdir = Path.GetDirectoryName( row.OutputFile );
