@@ -829,17 +829,16 @@ namespace VirtualDubBatcher
 
 		private void miRemove_Click(object sender, EventArgs e)
 		{
-            System.Collections.Generic.List<System.Data.DataRow> al = new System.Collections.Generic.List<System.Data.DataRow>();
+			List<System.Data.DataRow> selected = new List<System.Data.DataRow>();
 			// Save already selected rows
 			foreach (DataGridViewRow dr in dataGridViewJobs.SelectedRows)
 			{
-				DataSetBatcher.JobRow row = (DataSetBatcher.JobRow)( (System.Data.DataRowView)dr.DataBoundItem ).Row;
-				al.Add( row );
+				selected.Add( ( (System.Data.DataRowView)dr.DataBoundItem ).Row );
 			}
-			if ( al.Count > 0 && MessageBox.Show(String.Format("Remove {0} selected items?", al.Count),
+			if ( selected.Count > 0 && MessageBox.Show(String.Format("Remove {0} selected items?", selected.Count),
 				"Remove", MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK)
 			{
-				foreach (System.Data.DataRow row in al)
+				foreach (System.Data.DataRow row in selected)
 				{
 					row.Delete();
 				}
